@@ -130,7 +130,7 @@ public class b4pTests
 				foreach (DataGridColumnStyle column in Table(b, name).TableStyles[0].GridColumnStyles)
 					columns += column.HeaderText + ",";
 				Assert.Equal("reason,call,dat,tim,mode,band,", columns);
-				Assert.Equal(0, Table(b, name).dataTable.DefaultView.Count);
+				Assert.Equal("", Rows(Table(b, name)));
 			}
 			Assert.Equal("", ((Label)b.htControls["__main_label1"]).Text);
 		});
