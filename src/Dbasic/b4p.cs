@@ -180,7 +180,7 @@ namespace Dbasic {
 			this.__main_form1 = new CEnhancedForm(this) ;
         	this.__main_form1.name = "__main_form1";
 			this.__main_form1.Text = "  eQSL - работа над ошибками";
-			this.__main_form1.BackColor = Color.FromArgb((int)-2302756);
+			this.__main_form1.BackColor = Color.FromArgb(-2302756);
 			this.__main_form1.graphics.FillRectangle(new System.Drawing.SolidBrush(this.__main_form1.BackColor), 0, 0, this.__main_form1.Width, this.__main_form1.Height);
 			this.__main_form1.AddEvents();
 			this.htControls.Add("__main_form1", __main_form1);
@@ -191,8 +191,8 @@ namespace Dbasic {
         	this.__main_label2.Width = 540;
         	this.__main_label2.Height = 20;
 			this.__main_label2.Text = "";
-			this.__main_label2.BackColor = Color.FromArgb((int)-2302756);
-			this.__main_label2.ForeColor = Color.FromArgb((int)-16777216);
+			this.__main_label2.BackColor = Color.FromArgb(-2302756);
+			this.__main_label2.ForeColor = Color.FromArgb(-16777216);
 			this.__main_label2.MyEnabled = true;
 			this.__main_label2.Visible = true;
 			this.__main_label2.Transparent = false;
@@ -207,8 +207,8 @@ namespace Dbasic {
         	this.__main_button1.Width = 225;
         	this.__main_button1.Height = 20;
 			this.__main_button1.Text = "СРАВНИМ ЕЩЁ РАЗОЧЕК";
-			this.__main_button1.BackColor = Color.FromArgb((int)-986956);
-			this.__main_button1.ForeColor = Color.FromArgb((int)-16777216);
+			this.__main_button1.BackColor = Color.FromArgb(-986956);
+			this.__main_button1.ForeColor = Color.FromArgb(-16777216);
 			this.__main_button1.Enabled = true;
 			this.__main_button1.Visible = true;
 			this.__main_button1.Font = new System.Drawing.Font(this.__main_button1.Font.Name, 9, this.__main_button1.Font.Style);
@@ -222,8 +222,8 @@ namespace Dbasic {
         	this.__main_table2.Width = 800;
         	this.__main_table2.Height = 250;
 			this.__main_table2.Text = "";
-			this.__main_table2.propColor = Color.FromArgb((int)-657931);
-			this.__main_table2.TableStyles[0].ForeColor = Color.FromArgb((int)-16777216);
+			this.__main_table2.propColor = Color.FromArgb(-657931);
+			this.__main_table2.TableStyles[0].ForeColor = Color.FromArgb(-16777216);
 			this.__main_table2.Enabled = true;
 			this.__main_table2.Visible = true;
 			this.__main_table2.Font = new System.Drawing.Font(this.__main_table2.Font.Name, 9, this.__main_table2.Font.Style);
@@ -238,8 +238,8 @@ namespace Dbasic {
         	this.__main_table1.Width = 800;
         	this.__main_table1.Height = 250;
 			this.__main_table1.Text = "";
-			this.__main_table1.propColor = Color.FromArgb((int)-657931);
-			this.__main_table1.TableStyles[0].ForeColor = Color.FromArgb((int)-16777216);
+			this.__main_table1.propColor = Color.FromArgb(-657931);
+			this.__main_table1.TableStyles[0].ForeColor = Color.FromArgb(-16777216);
 			this.__main_table1.Enabled = true;
 			this.__main_table1.Visible = true;
 			this.__main_table1.Font = new System.Drawing.Font(this.__main_table1.Font.Name, 9, this.__main_table1.Font.Style);
@@ -257,8 +257,8 @@ namespace Dbasic {
         	this.__main_label1.Width = 540;
         	this.__main_label1.Height = 20;
 			this.__main_label1.Text = "";
-			this.__main_label1.BackColor = Color.FromArgb((int)-2302756);
-			this.__main_label1.ForeColor = Color.FromArgb((int)-16777216);
+			this.__main_label1.BackColor = Color.FromArgb(-2302756);
+			this.__main_label1.ForeColor = Color.FromArgb(-16777216);
 			this.__main_label1.MyEnabled = true;
 			this.__main_label1.Visible = true;
 			this.__main_label1.Transparent = false;
@@ -273,8 +273,8 @@ namespace Dbasic {
         	this.__main_label3.Width = 35;
         	this.__main_label3.Height = 20;
 			this.__main_label3.Text = "lorrolia";
-			this.__main_label3.BackColor = Color.FromArgb((int)-2302756);
-			this.__main_label3.ForeColor = Color.FromArgb((int)-4276546);
+			this.__main_label3.BackColor = Color.FromArgb(-2302756);
+			this.__main_label3.ForeColor = Color.FromArgb(-4276546);
 			this.__main_label3.MyEnabled = true;
 			this.__main_label3.Visible = true;
 			this.__main_label3.Transparent = false;
@@ -323,7 +323,7 @@ namespace Dbasic {
 			double _last2;
 			double _next2;
 			try {
-			var__main_qfields = (int)var__main_adifp.GetLength(0 );
+			var__main_qfields = var__main_adifp.GetLength(0 );
 			var__main_namarr[0]=( "reason");
 			var__main_namarr[1]=( "call");
 			var__main_namarr[2]=( "dat");
@@ -413,8 +413,8 @@ namespace Dbasic {
 			 _next = double.Parse(_col, cul);
 			while( _next<= _last)
 				{
-				this.__main_table1.TableStyles[0].GridColumnStyles[var__main_namarr[(int)double.Parse(_col, cul)]].Width = (int) ((((int)var__main_lenarr[(int)double.Parse(_col, cul)]*7.5+15))/fixX);
-				this.__main_table2.TableStyles[0].GridColumnStyles[var__main_namarr[(int)double.Parse(_col, cul)]].Width = (int) ((((int)var__main_lenarr[(int)double.Parse(_col, cul)]*7.5+15))/fixX);
+				this.__main_table1.TableStyles[0].GridColumnStyles[var__main_namarr[(int)double.Parse(_col, cul)]].Width = (int) (((var__main_lenarr[(int)double.Parse(_col, cul)]*7.5+15))/fixX);
+				this.__main_table2.TableStyles[0].GridColumnStyles[var__main_namarr[(int)double.Parse(_col, cul)]].Width = (int) (((var__main_lenarr[(int)double.Parse(_col, cul)]*7.5+15))/fixX);
 
 
 				 _next = double.Parse(_col, cul) + 1;
@@ -554,9 +554,9 @@ namespace Dbasic {
 				{
 				var__main_adifp = new string[6];
 				_dn = "0";
-				var__main_qso[0] = this.Other.SubString(_line, 1 , (int)(_line.IndexOf(">")-1));
-				if(var__main_lenarr[0] < ((string)var__main_qso[0]).Length)
-					var__main_lenarr[0] = (int)((string)var__main_qso[0]).Length;
+				var__main_qso[0] = this.Other.SubString(_line, 1 , _line.IndexOf(">")-1);
+				if(var__main_lenarr[0] < var__main_qso[0].Length)
+					var__main_lenarr[0] = var__main_qso[0].Length;
 				}
 			_rec = "false";
 			if(_line.IndexOf("<EOR>").ToString(cul) == (-1).ToString(cul) )
@@ -577,17 +577,17 @@ namespace Dbasic {
 			 _fieldCounter = _field;
 			while (_fieldCounter <= _lastField)
 			{
-			 _pos =(int)_line.IndexOf(var__main_adifw[(int)_field]);
+			 _pos =_line.IndexOf(var__main_adifw[(int)_field]);
 			if(_pos >= 0)
 			{
 			 _dnw = "";
 			 _dn = "1";
-			 _charPos = (double)_pos + (double)var__main_adifw[(int)_field].Length;
+			 _charPos = _pos + var__main_adifw[(int)_field].Length;
 			 _lastChar = double.Parse(_ln, cul)- 1;
 			 _charCounter = _charPos;
 			while (_charCounter <= _lastChar)
 			{
-			 _ch = ((char)_line[(int)_charPos]).ToString(cul);
+			 _ch = _line[(int)_charPos].ToString(cul);
 			if(char.IsDigit(_ch[0]).ToString(cul).ToLower(cul) == "true")
 				{
 				 _dnw = (  _dnw + _ch);
@@ -596,7 +596,7 @@ namespace Dbasic {
 				{
 				break;
 				}
-			 _charPos = (double)(++_charCounter);
+			 _charPos = ++_charCounter;
 			}
 			 _txt = this.Other.SubString(_line, (int)(_charPos + 1), (int)(_dnw == "" ? 0 : double.Parse(_dnw, cul)));
 			 _txt = _txt.Replace("  ", " ");
@@ -617,8 +617,8 @@ namespace Dbasic {
 					while (_qsoCounter <= _lastQsoField)
 					{
 					var__main_qso[(int)_qsoField + 1]=(var__main_adifp[(int)_qsoField] == null ? "" : var__main_adifp[(int)_qsoField]);
-					if(var__main_lenarr[(int)(_qsoField+1)] < ((string)var__main_qso[(int)(_qsoField+1)]).Length)
-						var__main_lenarr[(int)(_qsoField+1)] = (int)((string)var__main_qso[(int)(_qsoField+1)]).Length;
+					if(var__main_lenarr[(int)(_qsoField+1)] < var__main_qso[(int)(_qsoField+1)].Length)
+						var__main_lenarr[(int)(_qsoField+1)] = var__main_qso[(int)(_qsoField+1)].Length;
 					 _qsoCounter = _qsoCounter + 1;
 					 _qsoField = _qsoCounter;
 					}
@@ -650,12 +650,12 @@ namespace Dbasic {
 			try {
 			if(LCompareEqual(var__main_par, "1" ))
 				{
-				this.__main_table1.AddRow((string)(var__main_qso[0]), (string)(var__main_qso[1]), (string)(var__main_qso[2]), (string)(var__main_qso[3]), (string)(var__main_qso[4]), (string)(var__main_qso[5]));
+				this.__main_table1.AddRow(var__main_qso[0], var__main_qso[1], var__main_qso[2], var__main_qso[3], var__main_qso[4], var__main_qso[5]);
 				__main_table1.dataTable.DefaultView.Sort = "dat,tim";
 				}
 			else
 				{
-				this.__main_table2.AddRow((string)(var__main_qso[0]), (string)(var__main_qso[1]), (string)(var__main_qso[2]), (string)(var__main_qso[3]), (string)(var__main_qso[4]), (string)(var__main_qso[5]));
+				this.__main_table2.AddRow(var__main_qso[0], var__main_qso[1], var__main_qso[2], var__main_qso[3], var__main_qso[4], var__main_qso[5]);
 				__main_table2.dataTable.DefaultView.Sort = "dat,tim";
 				}
 			return "";
