@@ -559,7 +559,7 @@ namespace Dbasic {
 					var__main_lenarr[0] = var__main_qso[0].Length;
 				}
 			_rec = "false";
-			if(_line.IndexOf("<EOR>").ToString(cul) == (-1).ToString(cul) )
+			if(_line.IndexOf("<EOR>") == -1)
 				{
 				_rec = "true";
 				}
@@ -588,7 +588,7 @@ namespace Dbasic {
 			while (_charCounter <= _lastChar)
 			{
 			 _ch = _line[(int)_charPos].ToString(cul);
-			if(char.IsDigit(_ch[0]).ToString(cul).ToLower(cul) == "true")
+			if(char.IsDigit(_ch[0]))
 				{
 				 _dnw = (  _dnw + _ch);
 				}
